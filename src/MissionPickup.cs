@@ -1,0 +1,72 @@
+using System;
+using GTA;
+using GTA.Math;
+using GTA.Native;
+
+namespace JavelinV
+{
+    class MissionPickup
+    {
+        private MissionPickupBlueprint _blueprint;
+        private Prop _pickup;
+        public Prop pickup
+        {
+            get
+            {
+                return _pickup;
+            }
+        }
+        /// <summary>
+        /// Spawns the pickup from its blueprint and keeps it persistent so the game does not
+        /// despawn it mid-mission.
+        /// </summary>
+        public MissionPickup(MissionPickupBlueprint blueprint)
+        {
+            this._blueprint = blueprint;
+
+            Model pickupModel = new Model(blueprint.modelHash);
+
+            pickupModel.Request();
+
+            // Blocks the script until the model streams in, with no timeout, so a bad hash hangs
+            // the mission.
+            while (!pickupModel.IsLoaded)
+            {
+                JavelinV.debugUINotify("Loading model: " + blueprint.modelHash);
+                Script.Wait(10);
+            }
+            JavelinV.debugUINotify("Model loaded.");
+            // One spawn point is picked at random per pickup; an empty locations list throws here.
+            MissionEntityLocation location = blueprint.locations[JavelinV.randomInstance.Next(0, blueprint.locations.Count)];
+            _pickup = World.CreateAmbientPickup(PickupType.CustomScript, location.location, pickupModel);
+            _pickup.IsPersistent = true;
+            _pickup.Rotation = new Vector3(0, 0, location.angle);
+            JavelinV.debugUINotify("Pickup created.");
+            // Only mapped pickups get a blip, yet clear removes CurrentBlip unconditionally.
+            if (blueprint.isMarkedOnMap==true)
+            {
+                _pickup.AddBlip();
+                // Yellow for required pickups, blue for optional ones.
+                _pickup.CurrentBlip.Color = blueprint.isRequired ? BlipColor.Yellow : BlipColor.Blue;
+                _pickup.CurrentBlip.ShowRoute = true;
+            }
+            // mark pickup as mission entity
+            Function.Call((Hash)0xAD738C3085FE7E11, _pickup); // SET_ENTITY_AS_MISSION_ENTITY
+
+        }
+        public bool isRequired
+        {
+            get
+            {
+                return _blueprint.isRequired;
+            }
+        }
+
+        public void clear()
+        {
+            _pickup.CurrentBlip.Remove();
+            _pickup.MarkAsNoLongerNeeded();
+        }
+
+    }
+}
