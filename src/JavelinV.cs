@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using GTA;
 using GTA.Native;
 using GTA.Math;
-using GTA.NaturalMotion;
 using iFruitAddon2;
 using Blip = GTA.Blip;
 
