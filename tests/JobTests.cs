@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Windows.Forms;
 using GTA;
 using Xunit;
@@ -19,6 +21,18 @@ namespace JavelinV.Tests
 
 			Press(script, Keys.L);
 			Assert.Single(MissionPeds());
+		}
+	
+		[Fact]
+		public void LoadMissions_TheShippedFilesGiveThePlayerOneJob()
+		{
+			foreach (var file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "scripts", "JavelinV")))
+			{
+				File.Copy(file, Path.Combine(Folder, "scripts", "JavelinV", Path.GetFileName(file)));
+			}
+			Start();
+
+			Assert.Equal(new[] { "Job. Hey Player, I have a job for you, hit me up when you want to do it." }, Texts());
 		}
 	}
 }
