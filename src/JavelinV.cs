@@ -322,6 +322,7 @@ namespace JavelinV
 			foreach (var target in _targets)
 			{
 				target.chatToTarget(_targets);
+				target.beginTaskSequence(_targets);
 			}
 			_musicTriggers = new List<MissionMusicTrigger>();
 			foreach (var musicTrigger in _currentMission.targetGroups[_currentTargetGroup].musicTriggers)
@@ -375,6 +376,7 @@ namespace JavelinV
 
 			debugUINotify("JavelinV: Mission started!");
 			_onAssassinationMission = true;
+			Function.Call(Hash.TRIGGER_MUSIC_EVENT, mission.musicStart);
 			nextTargetGroup();
 		}
 

@@ -55,6 +55,7 @@ namespace JavelinV
 
             _ped.IsPersistent = true;
             _ped.Heading = location.angle;
+            _ped.Armor = blueprint.armor;
             if (blueprint.weaponHashes.Count > 0)
             {
                 // 999 rounds; accuracy is drawn with Random.Next, so maxAccuracy itself is never
