@@ -80,7 +80,6 @@ namespace GTA.Native
 		}
 
 		public static implicit operator InputArgument(int value) { return new InputArgument(value); }
-		public static implicit operator InputArgument(uint value) { return new InputArgument(value); }
 		public static implicit operator InputArgument(float value) { return new InputArgument(value); }
 		public static implicit operator InputArgument(double value) { return new InputArgument(value); }
 		public static implicit operator InputArgument(bool value) { return new InputArgument(value); }
