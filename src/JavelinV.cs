@@ -427,7 +427,12 @@ namespace JavelinV
 			_optionalPickups = new List<MissionPickup>();
 			_requiredVehicles = new List<MissionVehicle>();
 
-			// Reset randomisation if all missions completed
+			resetRandomisationIfAllMissionsCompleted();
+		}
+
+		// Reset randomisation if all missions completed
+		private void resetRandomisationIfAllMissionsCompleted()
+		{
 			if (currentCharacterMissionIndexesSoFar.Count == currentCharactersMissions.Count)
 			{
 				currentCharacterMissionIndexesSoFar.Clear();
@@ -937,6 +942,7 @@ namespace JavelinV
 						// 100 units away and within the configured range. Example: with range
 						// 1000, a location 50 or 1500 units away rejects the pick, and one 600
 						// units away passes.
+						resetRandomisationIfAllMissionsCompleted();
 						int attempts = 5000;
 						int index;
 						do
@@ -1138,6 +1144,7 @@ namespace JavelinV
 				{
 					// Same selection as the key path, but the minimum distance here is 200 units
 					// instead of 100.
+					resetRandomisationIfAllMissionsCompleted();
 					int attempts = 5000;
 					int index;
 					do

@@ -120,6 +120,31 @@ namespace JavelinV.Tests
 		}
 
 		[Fact]
+		public void CharacterSwitch_TheReturningCharacterGetsHisJobAgainByKeyAndPhone()
+		{
+			WriteIni("COOLDOWN=0\nunlockedmichael=true\nunlockedfranklin=true\n");
+			WriteMissionFiles("<MISSION><ELIGIBLE_CHARACTERS><C>MICHAEL</C></ELIGIBLE_CHARACTERS><TARGET_GROUPS>" + Group(Targets(Target("boss"))) + "</TARGET_GROUPS></MISSION>");
+			var michael = NewPlayer("player_zero");
+			Game.Player.Character = michael;
+			var script = Start();
+			Press(script);
+			Game.Player.Character = NewPlayer("player_one");
+			Frames(script);
+
+			Game.Player.Character = michael;
+			Frames(script);
+			Press(script);
+			Assert.Single(MissionPeds());
+
+			Game.Player.Character = NewPlayer("player_one");
+			Frames(script);
+			Game.Player.Character = michael;
+			Frames(script);
+			Call(script);
+			Assert.Single(MissionPeds());
+		}
+
+		[Fact]
 		public void MusicTriggers_FireOnceUnlessReTriggeredAndNotOverTheSameMusic()
 		{
 			string music = "<MUSIC_TRIGGERS>"
