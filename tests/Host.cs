@@ -27,6 +27,7 @@ namespace JavelinV.Tests
 			Environment.CurrentDirectory = Folder;
 			World.Entities.Clear();
 			World.Relations.Clear();
+			World.VehicleClasses.Clear();
 			Function.Calls.Clear();
 			UI.Notifications.Clear();
 			Game.Notifications.Clear();

@@ -121,6 +121,22 @@ namespace JavelinV.Tests
 		}
 
 		[Fact]
+		public void TargetGroup_APilotInHisOwnPlaneFliesIt()
+		{
+			World.VehicleClasses[-1216765807] = VehicleClass.Planes;
+			string vehicles = "<VEHICLES><VEHICLE ID=\"plane\">" + Locations(520) + "<MODEL_HASHES><MODEL HASH=\"-1216765807\"/></MODEL_HASHES></VEHICLE></VEHICLES>";
+			WriteMissionFiles(Mission(Group(vehicles + Targets(Target("pilot", 500, "CRUISE_VEHICLE_ID=\"plane\" START_IN_VEHICLE=\"1\" IS_DRIVER=\"1\" MIN_FLY_Z=\"300\" MAX_FLY_Z=\"900\"")))));
+			Press(Start());
+
+			var pilot = Assert.Single(MissionPeds());
+			var flight = Function.Calls.Single(c => c.Hash == Hash.TASK_PLANE_MISSION).Arguments;
+			Assert.Same(pilot, flight[0]);
+			Assert.Same(World.Entities.OfType<Vehicle>().Single(), flight[1]);
+			Assert.Equal(new object[] { 900f, 300f }, flight.Skip(11));
+			Assert.DoesNotContain("CruiseWithVehicle", pilot.TaskLog);
+		}
+
+		[Fact]
 		public void Groups_CompleteInTurnAndThenTheMission()
 		{
 			string first = Group(Targets(Target("first")) + Messages("ON_GROUP_KILLED_MESSAGES", "0:First down."), "WANTED_LEVEL_ON_COMPLETE=\"2\" SKIP_WANTED_ON_STEALTH=\"0\"");

@@ -592,9 +592,14 @@ namespace GTA
 			return Add(new Ped(model, position));
 		}
 
+		// Host side: the class of a vehicle model, as the game knows it; empty unless the host fills it.
+		public static readonly Dictionary<int, VehicleClass> VehicleClasses = new Dictionary<int, VehicleClass>();
+
 		public static Vehicle CreateVehicle(Model model, Vector3 position, float heading)
 		{
-			return Add(new Vehicle(model, position, heading));
+			VehicleClass classType;
+			VehicleClasses.TryGetValue(model.Hash, out classType);
+			return Add(new Vehicle(model, position, heading) { ClassType = classType });
 		}
 
 		public static Prop CreateAmbientPickup(PickupType type, Vector3 position, Model model)
