@@ -950,6 +950,7 @@ namespace JavelinV
 							index = randomInstance.Next(0, missionsForCurrentCharacter.Count);
 							if (currentCharacterMissionIndexesSoFar.IndexOf(index) != -1)
 							{
+								attempts--;
 								continue;
 							}
 
@@ -1152,6 +1153,7 @@ namespace JavelinV
 						index = randomInstance.Next(0, missionsForCurrentCharacter.Count);
 						if (currentCharacterMissionIndexesSoFar.IndexOf(index) != -1)
 						{
+							attempts--;
 							continue;
 						}
 
