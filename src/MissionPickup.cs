@@ -28,12 +28,13 @@ namespace JavelinV
 
             pickupModel.Request();
 
-            // Blocks the script until the model streams in, with no timeout, so a bad hash hangs
-            // the mission.
-            while (!pickupModel.IsLoaded)
+            // Waits about a second, 100 polls of 10 ms, for the model to stream in.
+            int loadTime = 100;
+            while (!pickupModel.IsLoaded && loadTime > 0)
             {
                 JavelinV.debugUINotify("Loading model: " + blueprint.modelHash);
                 Script.Wait(10);
+                loadTime--;
             }
             JavelinV.debugUINotify("Model loaded.");
             // One spawn point is picked at random per pickup; an empty locations list throws here.

@@ -26,11 +26,13 @@ namespace JavelinV
             long modelHash = blueprint.modelHashes[JavelinV.randomInstance.Next(0, blueprint.modelHashes.Count)];
             Model vehicleModel = new Model((VehicleHash)modelHash);
             vehicleModel.Request();
-            // Waits with no timeout, so an unloadable model stalls the script here.
-            while (!vehicleModel.IsLoaded)
+            // Waits about a second, 100 polls of 10 ms, for the model to stream in.
+            int loadTime = 100;
+            while (!vehicleModel.IsLoaded && loadTime > 0)
             {
                 JavelinV.debugUINotify("Loading model: " + modelHash);
                 Script.Wait(10);
+                loadTime--;
             }
             JavelinV.debugUINotify("Model loaded.");
 

@@ -28,6 +28,7 @@ namespace JavelinV.Tests
 			World.Entities.Clear();
 			World.Relations.Clear();
 			World.VehicleClasses.Clear();
+			Model.Missing.Clear();
 			Function.Calls.Clear();
 			UI.Notifications.Clear();
 			Game.Notifications.Clear();

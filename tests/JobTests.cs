@@ -121,6 +121,19 @@ namespace JavelinV.Tests
 		}
 
 		[Fact]
+		public void TargetGroup_AVehicleOrPickupWhoseModelNeverLoadsDoesNotHoldUpTheStart()
+		{
+			Model.Missing.UnionWith(new[] { -1216765807, 289396019 });
+			string vehicles = "<VEHICLES><VEHICLE ID=\"car\">" + Locations(520) + "<MODEL_HASHES><MODEL HASH=\"-1216765807\"/></MODEL_HASHES></VEHICLE></VEHICLES>";
+			string pickups = "<PICKUPS><PICKUP MARKED_ON_MAP=\"0\" REQUIRED=\"0\">" + Locations(510) + "<MODEL HASH=\"289396019\"/></PICKUP></PICKUPS>";
+			WriteMissionFiles(Mission(Group(vehicles + Targets(Target("boss")) + pickups)));
+			var script = Start();
+
+			Assert.True(System.Threading.Tasks.Task.Run(() => Press(script)).Wait(10000));
+			Assert.Single(MissionPeds());
+		}
+
+		[Fact]
 		public void TargetGroup_APilotInHisOwnPlaneFliesIt()
 		{
 			World.VehicleClasses[-1216765807] = VehicleClass.Planes;

@@ -224,6 +224,8 @@ namespace GTA
 	public struct Model
 	{
 		static readonly HashSet<int> _loaded = new HashSet<int>();
+		// Host side: models the game does not have; a request never loads them.
+		public static readonly HashSet<int> Missing = new HashSet<int>();
 
 		public int Hash { get; }
 
@@ -251,7 +253,10 @@ namespace GTA
 
 		public void Request()
 		{
-			_loaded.Add(Hash);
+			if (!Missing.Contains(Hash))
+			{
+				_loaded.Add(Hash);
+			}
 		}
 
 		public void MarkAsNoLongerNeeded()
