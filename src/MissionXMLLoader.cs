@@ -321,9 +321,8 @@ namespace JavelinV
                                     pickup.locations.Add(new MissionEntityLocation(float.Parse(LOCATIONSNode.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["Z"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["ANGLE"].Value, CultureInfo.InvariantCulture)));
                                 }
 
-                                // Parsed as int, not long, so a hash above 2147483647 throws and
-                                // aborts the file.
-                                pickup.modelHash = int.Parse(PICKUPSNode.SelectSingleNode("MODEL").Attributes["HASH"].Value, CultureInfo.InvariantCulture);
+                                // Read as long, so an unsigned hash above 2147483647 is taken too.
+                                pickup.modelHash = (int)long.Parse(PICKUPSNode.SelectSingleNode("MODEL").Attributes["HASH"].Value, CultureInfo.InvariantCulture);
 
                                 debugUINotify("Pickup OK");
 

@@ -99,7 +99,8 @@ namespace JavelinV.Tests
 			string vehicles = "<VEHICLES><VEHICLE ID=\"car\" REQUIRED=\"1\" MARKED_ON_MAP=\"1\">" + Locations(520) + "<MODEL_HASHES><MODEL HASH=\"-1216765807\"/></MODEL_HASHES></VEHICLE></VEHICLES>";
 			string boss = Target("boss", 500, "PLAYER_RELATIONSHIP=\"AWARE\" ACCURACY_MIN=\"30\" ACCURACY_MAX=\"31\" CRUISE_VEHICLE_ID=\"car\" START_IN_VEHICLE=\"1\" IS_DRIVER=\"1\"",
 				"<WEAPONS><WEAPON HASH=\"453432689\"/></WEAPONS>");
-			string pickups = "<PICKUPS><PICKUP MARKED_ON_MAP=\"1\" REQUIRED=\"0\">" + Locations(510) + "<MODEL HASH=\"289396019\"/></PICKUP></PICKUPS>";
+			string pickups = "<PICKUPS><PICKUP MARKED_ON_MAP=\"1\" REQUIRED=\"0\">" + Locations(510) + "<MODEL HASH=\"289396019\"/></PICKUP>"
+				+ "<PICKUP MARKED_ON_MAP=\"0\" REQUIRED=\"0\">" + Locations(510) + "<MODEL HASH=\"3000000000\"/></PICKUP></PICKUPS>";
 			WriteMissionFiles(Mission(Group(vehicles + Targets(boss) + pickups)));
 			var script = Start();
 			Press(script);
@@ -117,7 +118,9 @@ namespace JavelinV.Tests
 			Assert.Equal("CruiseWithVehicle", ped.TaskLog.Last());
 			Assert.Equal(new Model(-1216765807), car.Model);
 			Assert.Equal(BlipColor.Red, car.CurrentBlip.Color);
-			Assert.Equal(BlipColor.Blue, World.Entities.OfType<Prop>().Single().CurrentBlip.Color);
+			var pickupsMade = World.Entities.OfType<Prop>().ToArray();
+			Assert.Equal(new[] { new Model(289396019), new Model(unchecked((int)3000000000)) }, pickupsMade.Select(p => p.Model));
+			Assert.Equal(BlipColor.Blue, pickupsMade[0].CurrentBlip.Color);
 		}
 
 		[Fact]
