@@ -249,8 +249,9 @@ namespace JavelinV
                                     foreach (XmlNode TASKSNode in TARGETSNode.SelectSingleNode("TASKS").ChildNodes)
                                     {
                                         // Only five task types are built; GUARD or DEFENSIVE yield
-                                        // null entries in the list.
-                                        target.tasks.Add(createTaskFromXMLNode(TASKSNode));
+                                        // null, which is left out of the list.
+                                        TaskBlueprint task = createTaskFromXMLNode(TASKSNode);
+                                        if (task != null) target.tasks.Add(task);
                                     }
                                 }
                                 debugUINotify("WeaponHashes OK");

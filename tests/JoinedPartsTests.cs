@@ -10,7 +10,7 @@ namespace JavelinV.Tests
 		public void Target_GetsItsArmourAndPerformsItsTasks()
 		{
 			string tasks = "<TASKS><TASK TYPE=\"RUN_TO\"><LOCATION X=\"600\" Y=\"10\" Z=\"55\"/></TASK><TASK TYPE=\"wait\"><WAIT DURATION=\"2000\"/></TASK>"
-				+ "<TASK TYPE=\"JUMP\"/><TASK TYPE=\"CHAT_TO\"><TASK_TARGET ID=\"guard\"/></TASK><TASK TYPE=\"FIGHT_AGAINST\"><TASK_TARGET ID=\"guard\"/></TASK></TASKS>";
+				+ "<TASK TYPE=\"JUMP\"/><TASK TYPE=\"GUARD\"/><TASK TYPE=\"CHAT_TO\"><TASK_TARGET ID=\"guard\"/></TASK><TASK TYPE=\"FIGHT_AGAINST\"><TASK_TARGET ID=\"guard\"/></TASK></TASKS>";
 			WriteMissionFiles(Mission(Group(Targets(Target("boss", 500, "ARMOR=\"50\"", tasks), Target("guard")))));
 			var script = Start();
 			Press(script);
