@@ -675,7 +675,7 @@ namespace JavelinV
 								{
 									_currentGroupIsStealth = false;
 								}
-								if (!_targets[i].ped.IsFleeing & _targets[i].ped.IsOnFoot & _targets[i].ped.Weapons.BestWeapon == null)
+								if (!_targets[i].ped.IsFleeing & _targets[i].ped.Weapons.BestWeapon == null)
 								{
 									_targets[i].ped.Task.FleeFrom(Game.Player.Character);
 								}
@@ -699,7 +699,7 @@ namespace JavelinV
 								{
 									_currentGroupIsStealth = false;
 								}
-								if (!_targets[i].ped.IsFleeing & _targets[i].ped.IsOnFoot & _targets[i].ped.Weapons.BestWeapon == null)
+								if (!_targets[i].ped.IsFleeing & _targets[i].ped.Weapons.BestWeapon == null)
 								{
 									_targets[i].ped.Task.FleeFrom(Game.Player.Character);
 								}
