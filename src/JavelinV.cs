@@ -336,7 +336,8 @@ namespace JavelinV
 				{
 					bool foundEntity = false;
 					// Targets are searched first, then vehicles. If neither id matches,
-					// targetEntity keeps whatever value it had before.
+					// targetEntity stays null and the trigger never fires.
+					((MissionMusicWithTarget)musicTrigger).targetEntity = null;
 					foreach (var target in _targets)
 					{
 						if (target.id == ((MissionMusicWithTarget)musicTrigger).targetID)
@@ -862,8 +863,7 @@ namespace JavelinV
 					case MusicTriggerType.TARGET_DEAD:
 						{
 							MissionMusicTargetDeadTrigger trigger = (MissionMusicTargetDeadTrigger)musicTrigger;
-							// This assumes targetEntity was resolved when the group started.
-							if (trigger.targetEntity.IsDead)
+							if (trigger.targetEntity != null && trigger.targetEntity.IsDead)
 							{
 								trigger.isTriggered = true;
 								Function.Call(Hash.TRIGGER_MUSIC_EVENT, trigger.start);
