@@ -61,21 +61,21 @@ namespace JavelinV
                 doc.XmlResolver = null;
                 doc.Load(path);
 
-                foreach (XmlNode MISSIONNode in doc.DocumentElement.ChildNodes)
+                foreach (XmlNode missionNode in doc.DocumentElement.ChildNodes)
                 {
                     MissionBlueprint mission = new MissionBlueprint();
                     mission.targetGroups = new List<MissionTargetGroupBlueprint>();
 
                     // Replaces the default all-characters list only when the element exists; an
                     // empty element leaves no eligible character.
-                    if (MISSIONNode.SelectSingleNode("ELIGIBLE_CHARACTERS") != null)
+                    if (missionNode.SelectSingleNode("ELIGIBLE_CHARACTERS") != null)
                     {
                         mission.characterEligible = new List<PlayerModel>();
-                        foreach (XmlNode ELIGIBLECHARACTERNode in MISSIONNode.SelectSingleNode("ELIGIBLE_CHARACTERS").ChildNodes)
+                        foreach (XmlNode eligibleCharacterNode in missionNode.SelectSingleNode("ELIGIBLE_CHARACTERS").ChildNodes)
                         {
                             // Enum.Parse ignores case, and an unknown name throws, discarding this
                             // mission and the rest of the file.
-                            mission.characterEligible.Add(((PlayerModel)Enum.Parse(typeof(PlayerModel), ELIGIBLECHARACTERNode.InnerText, true)));
+                            mission.characterEligible.Add(((PlayerModel)Enum.Parse(typeof(PlayerModel), eligibleCharacterNode.InnerText, true)));
                         }
                     }
 
@@ -84,7 +84,7 @@ namespace JavelinV
 
                     // TARGET_GROUPS is required; if absent SelectSingleNode returns null and the
                     // loop throws.
-                    foreach (XmlNode TARGET_GROUPSNode in MISSIONNode.SelectSingleNode("TARGET_GROUPS").ChildNodes)
+                    foreach (XmlNode targetGroupNode in missionNode.SelectSingleNode("TARGET_GROUPS").ChildNodes)
                     {
                         debugUINotify("LoadGroup");
                         MissionTargetGroupBlueprint targetGroup = new MissionTargetGroupBlueprint();
@@ -98,115 +98,115 @@ namespace JavelinV
                         debugUINotify("GroupSetup OK");
                         // Both wanted attributes are mandatory; integers only, and
                         // SKIP_WANTED_ON_STEALTH is true for any nonzero value.
-                        targetGroup.wantedLevelOnComplete = int.Parse(TARGET_GROUPSNode.Attributes["WANTED_LEVEL_ON_COMPLETE"].Value, CultureInfo.InvariantCulture);
-                        targetGroup.skipWantedOnStealthKill = int.Parse(TARGET_GROUPSNode.Attributes["SKIP_WANTED_ON_STEALTH"].Value, CultureInfo.InvariantCulture) != 0;
+                        targetGroup.wantedLevelOnComplete = int.Parse(targetGroupNode.Attributes["WANTED_LEVEL_ON_COMPLETE"].Value, CultureInfo.InvariantCulture);
+                        targetGroup.skipWantedOnStealthKill = int.Parse(targetGroupNode.Attributes["SKIP_WANTED_ON_STEALTH"].Value, CultureInfo.InvariantCulture) != 0;
                         debugUINotify("Wanted OK");
                         // REWARD and its three attributes are required; the element is looked up
                         // once per value.
-                        targetGroup.moneyRewardMin = int.Parse(TARGET_GROUPSNode.SelectSingleNode("REWARD").Attributes["MONEY_MIN"].Value, CultureInfo.InvariantCulture);
-                        targetGroup.moneyRewardMax = int.Parse(TARGET_GROUPSNode.SelectSingleNode("REWARD").Attributes["MONEY_MAX"].Value, CultureInfo.InvariantCulture);
-                        targetGroup.moneyRewardStep = int.Parse(TARGET_GROUPSNode.SelectSingleNode("REWARD").Attributes["MONEY_STEP"].Value, CultureInfo.InvariantCulture);
+                        targetGroup.moneyRewardMin = int.Parse(targetGroupNode.SelectSingleNode("REWARD").Attributes["MONEY_MIN"].Value, CultureInfo.InvariantCulture);
+                        targetGroup.moneyRewardMax = int.Parse(targetGroupNode.SelectSingleNode("REWARD").Attributes["MONEY_MAX"].Value, CultureInfo.InvariantCulture);
+                        targetGroup.moneyRewardStep = int.Parse(targetGroupNode.SelectSingleNode("REWARD").Attributes["MONEY_STEP"].Value, CultureInfo.InvariantCulture);
                         debugUINotify("Reward OK");
 
-                        if (TARGET_GROUPSNode.SelectSingleNode("MUSIC_TRIGGERS") != null)
+                        if (targetGroupNode.SelectSingleNode("MUSIC_TRIGGERS") != null)
                         {
                             debugUINotify("MusicTriggers");
-                            foreach (XmlNode MUSIC_TRIGGERNode in TARGET_GROUPSNode.SelectSingleNode("MUSIC_TRIGGERS").ChildNodes)
+                            foreach (XmlNode musicTriggerNode in targetGroupNode.SelectSingleNode("MUSIC_TRIGGERS").ChildNodes)
                             {
                                 // An unknown TYPE throws in the helper; a valid but unhandled one
                                 // would add null.
-                                targetGroup.musicTriggers.Add(createMissionMusicTriggerFromXMLNode(MUSIC_TRIGGERNode));
+                                targetGroup.musicTriggers.Add(createMissionMusicTriggerFromXMLNode(musicTriggerNode));
                             }
                             debugUINotify("MusicTriggers OK");
                         }
 
-                        if (TARGET_GROUPSNode.SelectSingleNode("TARGETS") != null)
+                        if (targetGroupNode.SelectSingleNode("TARGETS") != null)
                         {
-                            foreach (XmlNode TARGETSNode in TARGET_GROUPSNode.SelectSingleNode("TARGETS").ChildNodes)
+                            foreach (XmlNode targetNode in targetGroupNode.SelectSingleNode("TARGETS").ChildNodes)
                             {
                                 debugUINotify("LoadTarget");
                                 MissionTargetBlueprint target = new MissionTargetBlueprint();
                                 // ID is required; duplicates across targets are not detected.
-                                target.id = TARGETSNode.Attributes["ID"].Value;
+                                target.id = targetNode.Attributes["ID"].Value;
                                 // Optional flags keep the field initialiser defaults when absent;
                                 // present values are integers, nonzero meaning true.
-                                if (TARGETSNode.Attributes["REQUIRED"] != null)
+                                if (targetNode.Attributes["REQUIRED"] != null)
                                 {
-                                    target.isRequired = int.Parse(TARGETSNode.Attributes["REQUIRED"].Value, CultureInfo.InvariantCulture) != 0;
+                                    target.isRequired = int.Parse(targetNode.Attributes["REQUIRED"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
-                                if (TARGETSNode.Attributes["DEFEND_REQUIRED"] != null)
+                                if (targetNode.Attributes["DEFEND_REQUIRED"] != null)
                                 {
-                                    target.isDefendRequired = int.Parse(TARGETSNode.Attributes["DEFEND_REQUIRED"].Value, CultureInfo.InvariantCulture) != 0;
+                                    target.isDefendRequired = int.Parse(targetNode.Attributes["DEFEND_REQUIRED"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
-                                if (TARGETSNode.Attributes["IS_DRIVER"] != null)
+                                if (targetNode.Attributes["IS_DRIVER"] != null)
                                 {
-                                    target.isDriver = int.Parse(TARGETSNode.Attributes["IS_DRIVER"].Value, CultureInfo.InvariantCulture) != 0;
-                                }
-
-                                if (TARGETSNode.Attributes["CHAT_TO_TARGET_ID"] != null)
-                                {
-                                    target.chatToTargetID = TARGETSNode.Attributes["CHAT_TO_TARGET_ID"].Value;
+                                    target.isDriver = int.Parse(targetNode.Attributes["IS_DRIVER"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
 
-                                if (TARGETSNode.Attributes["CRUISE_VEHICLE_ID"] != null)
+                                if (targetNode.Attributes["CHAT_TO_TARGET_ID"] != null)
                                 {
-                                    target.cruiseVehicleID = TARGETSNode.Attributes["CRUISE_VEHICLE_ID"].Value;
+                                    target.chatToTargetID = targetNode.Attributes["CHAT_TO_TARGET_ID"].Value;
                                 }
-                                if (TARGETSNode.Attributes["CRUISE_VEHICLE_SPEED"] != null)
+
+                                if (targetNode.Attributes["CRUISE_VEHICLE_ID"] != null)
+                                {
+                                    target.cruiseVehicleID = targetNode.Attributes["CRUISE_VEHICLE_ID"].Value;
+                                }
+                                if (targetNode.Attributes["CRUISE_VEHICLE_SPEED"] != null)
                                 {
                                     // Invariant culture keeps the dot as decimal separator
                                     // regardless of the system locale.
-                                    target.cruiseVehicleSpeed = float.Parse(TARGETSNode.Attributes["CRUISE_VEHICLE_SPEED"].Value, CultureInfo.InvariantCulture);
+                                    target.cruiseVehicleSpeed = float.Parse(targetNode.Attributes["CRUISE_VEHICLE_SPEED"].Value, CultureInfo.InvariantCulture);
                                 }
 
-                                if (TARGETSNode.Attributes["START_IN_VEHICLE"] != null)
+                                if (targetNode.Attributes["START_IN_VEHICLE"] != null)
                                 {
-                                    target.startInVehicle = int.Parse(TARGETSNode.Attributes["START_IN_VEHICLE"].Value, CultureInfo.InvariantCulture) != 0;
+                                    target.startInVehicle = int.Parse(targetNode.Attributes["START_IN_VEHICLE"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
-                                if (TARGETSNode.Attributes["MARKED_ON_MAP"] != null)
+                                if (targetNode.Attributes["MARKED_ON_MAP"] != null)
                                 {
-                                    target.isMarkedOnMap = int.Parse(TARGETSNode.Attributes["MARKED_ON_MAP"].Value, CultureInfo.InvariantCulture) != 0;
-                                }
-
-                                if (TARGETSNode.Attributes["WALKING_AROUND"] != null)
-                                {
-                                    target.isWalkingAround = int.Parse(TARGETSNode.Attributes["WALKING_AROUND"].Value, CultureInfo.InvariantCulture) != 0;
-                                }
-                                if (TARGETSNode.Attributes["GUARD"] != null)
-                                {
-                                    target.isguard = int.Parse(TARGETSNode.Attributes["GUARD"].Value, CultureInfo.InvariantCulture) != 0;
-                                }
-                                if (TARGETSNode.Attributes["DEFENSIVE"] != null)
-                                {
-                                    target.isdefensive = int.Parse(TARGETSNode.Attributes["DEFENSIVE"].Value, CultureInfo.InvariantCulture) != 0;
+                                    target.isMarkedOnMap = int.Parse(targetNode.Attributes["MARKED_ON_MAP"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
 
-                                if (TARGETSNode.Attributes["ACCURACY_MIN"] != null)
+                                if (targetNode.Attributes["WALKING_AROUND"] != null)
                                 {
-                                    target.minAccuracy = int.Parse(TARGETSNode.Attributes["ACCURACY_MIN"].Value, CultureInfo.InvariantCulture);
+                                    target.isWalkingAround = int.Parse(targetNode.Attributes["WALKING_AROUND"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
-                                if (TARGETSNode.Attributes["ACCURACY_MAX"] != null)
+                                if (targetNode.Attributes["GUARD"] != null)
                                 {
-                                    target.maxAccuracy = int.Parse(TARGETSNode.Attributes["ACCURACY_MAX"].Value, CultureInfo.InvariantCulture);
+                                    target.isguard = int.Parse(targetNode.Attributes["GUARD"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
-
-                                if (TARGETSNode.Attributes["ARMOR"] != null)
+                                if (targetNode.Attributes["DEFENSIVE"] != null)
                                 {
-                                    target.armor = int.Parse(TARGETSNode.Attributes["ARMOR"].Value, CultureInfo.InvariantCulture);
-                                }
-
-                                if (TARGETSNode.Attributes["MIN_FLY_Z"] != null)
-                                {
-                                    target.minFlyZ = float.Parse(TARGETSNode.Attributes["MIN_FLY_Z"].Value, CultureInfo.InvariantCulture);
-                                }
-                                if (TARGETSNode.Attributes["MAX_FLY_Z"] != null)
-                                {
-                                    target.maxFlyZ = float.Parse(TARGETSNode.Attributes["MAX_FLY_Z"].Value, CultureInfo.InvariantCulture);
+                                    target.isdefensive = int.Parse(targetNode.Attributes["DEFENSIVE"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
 
-                                if (TARGETSNode.Attributes["PLAYER_RELATIONSHIP"] != null)
+                                if (targetNode.Attributes["ACCURACY_MIN"] != null)
                                 {
-                                    target.playerRelationship = TARGETSNode.Attributes["PLAYER_RELATIONSHIP"].Value;
+                                    target.minAccuracy = int.Parse(targetNode.Attributes["ACCURACY_MIN"].Value, CultureInfo.InvariantCulture);
+                                }
+                                if (targetNode.Attributes["ACCURACY_MAX"] != null)
+                                {
+                                    target.maxAccuracy = int.Parse(targetNode.Attributes["ACCURACY_MAX"].Value, CultureInfo.InvariantCulture);
+                                }
+
+                                if (targetNode.Attributes["ARMOR"] != null)
+                                {
+                                    target.armor = int.Parse(targetNode.Attributes["ARMOR"].Value, CultureInfo.InvariantCulture);
+                                }
+
+                                if (targetNode.Attributes["MIN_FLY_Z"] != null)
+                                {
+                                    target.minFlyZ = float.Parse(targetNode.Attributes["MIN_FLY_Z"].Value, CultureInfo.InvariantCulture);
+                                }
+                                if (targetNode.Attributes["MAX_FLY_Z"] != null)
+                                {
+                                    target.maxFlyZ = float.Parse(targetNode.Attributes["MAX_FLY_Z"].Value, CultureInfo.InvariantCulture);
+                                }
+
+                                if (targetNode.Attributes["PLAYER_RELATIONSHIP"] != null)
+                                {
+                                    target.playerRelationship = targetNode.Attributes["PLAYER_RELATIONSHIP"].Value;
                                 }
 
                                 // Lists are created after the attributes so a target always
@@ -220,37 +220,37 @@ namespace JavelinV
 
                                 // LOCATIONS and MODEL_HASHES are required for every target, while
                                 // WEAPONS and TASKS are optional.
-                                foreach (XmlNode LOCATIONSNode in TARGETSNode.SelectSingleNode("LOCATIONS").ChildNodes)
+                                foreach (XmlNode locationNode in targetNode.SelectSingleNode("LOCATIONS").ChildNodes)
                                 {
-                                    target.locations.Add(new MissionEntityLocation(float.Parse(LOCATIONSNode.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["Z"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["ANGLE"].Value, CultureInfo.InvariantCulture)));
+                                    target.locations.Add(new MissionEntityLocation(float.Parse(locationNode.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["Z"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["ANGLE"].Value, CultureInfo.InvariantCulture)));
                                 }
 
 
                                 debugUINotify("Locations OK");
 
-                                foreach (XmlNode MODEL_HASHESNode in TARGETSNode.SelectSingleNode("MODEL_HASHES").ChildNodes)
+                                foreach (XmlNode modelHashNode in targetNode.SelectSingleNode("MODEL_HASHES").ChildNodes)
                                 {
                                     // Hashes are stored as long so unsigned 32-bit values such as
                                     // 3000000000 fit without overflow.
-                                    target.modelHashes.Add(long.Parse(MODEL_HASHESNode.Attributes["HASH"].Value, CultureInfo.InvariantCulture));
+                                    target.modelHashes.Add(long.Parse(modelHashNode.Attributes["HASH"].Value, CultureInfo.InvariantCulture));
                                 }
                                 debugUINotify("TargetModelHashes OK");
-                                if (TARGETSNode.SelectSingleNode("WEAPONS") != null)
+                                if (targetNode.SelectSingleNode("WEAPONS") != null)
                                 {
-                                    foreach (XmlNode WEAPONSNode in TARGETSNode.SelectSingleNode("WEAPONS").ChildNodes)
+                                    foreach (XmlNode weaponNode in targetNode.SelectSingleNode("WEAPONS").ChildNodes)
                                     {
-                                        target.weaponHashes.Add(long.Parse(WEAPONSNode.Attributes["HASH"].Value, CultureInfo.InvariantCulture));
+                                        target.weaponHashes.Add(long.Parse(weaponNode.Attributes["HASH"].Value, CultureInfo.InvariantCulture));
                                     }
                                 }
                                 debugUINotify("WeaponHashes OK");
 
-                                if (TARGETSNode.SelectSingleNode("TASKS") != null)
+                                if (targetNode.SelectSingleNode("TASKS") != null)
                                 {
-                                    foreach (XmlNode TASKSNode in TARGETSNode.SelectSingleNode("TASKS").ChildNodes)
+                                    foreach (XmlNode taskNode in targetNode.SelectSingleNode("TASKS").ChildNodes)
                                     {
                                         // Only five task types are built; GUARD or DEFENSIVE yield
                                         // null, which is left out of the list.
-                                        TaskBlueprint task = createTaskFromXMLNode(TASKSNode);
+                                        TaskBlueprint task = createTaskFromXMLNode(taskNode);
                                         if (task != null) target.tasks.Add(task);
                                     }
                                 }
@@ -260,22 +260,22 @@ namespace JavelinV
                             }
                         }
 
-                        if (TARGET_GROUPSNode.SelectSingleNode("VEHICLES") != null)
+                        if (targetGroupNode.SelectSingleNode("VEHICLES") != null)
                         {
-                            foreach (XmlNode VEHICLESNode in TARGET_GROUPSNode.SelectSingleNode("VEHICLES").ChildNodes)
+                            foreach (XmlNode vehicleNode in targetGroupNode.SelectSingleNode("VEHICLES").ChildNodes)
                             {
                                 debugUINotify("LoadVehicle");
                                 MissionVehicleBlueprint vehicle = new MissionVehicleBlueprint();
                                 // Vehicle ID is required, presumably matched by CRUISE_VEHICLE_ID
                                 // on targets, but no link is checked here.
-                                vehicle.id = VEHICLESNode.Attributes["ID"].Value;
-                                if (VEHICLESNode.Attributes["REQUIRED"] != null)
+                                vehicle.id = vehicleNode.Attributes["ID"].Value;
+                                if (vehicleNode.Attributes["REQUIRED"] != null)
                                 {
-                                    vehicle.isRequired = int.Parse(VEHICLESNode.Attributes["REQUIRED"].Value, CultureInfo.InvariantCulture) != 0;
+                                    vehicle.isRequired = int.Parse(vehicleNode.Attributes["REQUIRED"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
-                                if (VEHICLESNode.Attributes["MARKED_ON_MAP"] != null)
+                                if (vehicleNode.Attributes["MARKED_ON_MAP"] != null)
                                 {
-                                    vehicle.isMarkedOnMap = int.Parse(VEHICLESNode.Attributes["MARKED_ON_MAP"].Value, CultureInfo.InvariantCulture) != 0;
+                                    vehicle.isMarkedOnMap = int.Parse(vehicleNode.Attributes["MARKED_ON_MAP"].Value, CultureInfo.InvariantCulture) != 0;
                                 }
 
                                 vehicle.locations = new List<MissionEntityLocation>();
@@ -283,16 +283,16 @@ namespace JavelinV
 
                                 debugUINotify("VehicleSetup OK");
 
-                                foreach (XmlNode LOCATIONSNode in VEHICLESNode.SelectSingleNode("LOCATIONS").ChildNodes)
+                                foreach (XmlNode locationNode in vehicleNode.SelectSingleNode("LOCATIONS").ChildNodes)
                                 {
-                                    vehicle.locations.Add(new MissionEntityLocation(float.Parse(LOCATIONSNode.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["Z"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["ANGLE"].Value, CultureInfo.InvariantCulture)));
+                                    vehicle.locations.Add(new MissionEntityLocation(float.Parse(locationNode.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["Z"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["ANGLE"].Value, CultureInfo.InvariantCulture)));
                                 }
 
                                 debugUINotify("Locations OK");
 
-                                foreach (XmlNode MODEL_HASHESNode in VEHICLESNode.SelectSingleNode("MODEL_HASHES").ChildNodes)
+                                foreach (XmlNode modelHashNode in vehicleNode.SelectSingleNode("MODEL_HASHES").ChildNodes)
                                 {
-                                    vehicle.modelHashes.Add(long.Parse(MODEL_HASHESNode.Attributes["HASH"].Value, CultureInfo.InvariantCulture));
+                                    vehicle.modelHashes.Add(long.Parse(modelHashNode.Attributes["HASH"].Value, CultureInfo.InvariantCulture));
                                 }
 
                                 debugUINotify("VehicleModelHashes OK");
@@ -302,28 +302,28 @@ namespace JavelinV
                         }
 
 
-                        if (TARGET_GROUPSNode.SelectSingleNode("PICKUPS") != null)
+                        if (targetGroupNode.SelectSingleNode("PICKUPS") != null)
                         {
-                            foreach (XmlNode PICKUPSNode in TARGET_GROUPSNode.SelectSingleNode("PICKUPS").ChildNodes)
+                            foreach (XmlNode pickupNode in targetGroupNode.SelectSingleNode("PICKUPS").ChildNodes)
                             {
 
                                 MissionPickupBlueprint pickup = new MissionPickupBlueprint();
                                 // Unlike targets and vehicles, both pickup flags are mandatory
                                 // attributes.
-                                pickup.isMarkedOnMap = int.Parse(PICKUPSNode.Attributes["MARKED_ON_MAP"].Value, CultureInfo.InvariantCulture) != 0;
-                                pickup.isRequired = int.Parse(PICKUPSNode.Attributes["REQUIRED"].Value, CultureInfo.InvariantCulture) != 0;
+                                pickup.isMarkedOnMap = int.Parse(pickupNode.Attributes["MARKED_ON_MAP"].Value, CultureInfo.InvariantCulture) != 0;
+                                pickup.isRequired = int.Parse(pickupNode.Attributes["REQUIRED"].Value, CultureInfo.InvariantCulture) != 0;
                                 pickup.locations = new List<MissionEntityLocation>();
  
 
                                 debugUINotify("PickupSetup OK");
 
-                                foreach (XmlNode LOCATIONSNode in PICKUPSNode.SelectSingleNode("LOCATIONS").ChildNodes)
+                                foreach (XmlNode locationNode in pickupNode.SelectSingleNode("LOCATIONS").ChildNodes)
                                 {
-                                    pickup.locations.Add(new MissionEntityLocation(float.Parse(LOCATIONSNode.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["Z"].Value, CultureInfo.InvariantCulture), float.Parse(LOCATIONSNode.Attributes["ANGLE"].Value, CultureInfo.InvariantCulture)));
+                                    pickup.locations.Add(new MissionEntityLocation(float.Parse(locationNode.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["Z"].Value, CultureInfo.InvariantCulture), float.Parse(locationNode.Attributes["ANGLE"].Value, CultureInfo.InvariantCulture)));
                                 }
 
                                 // Read as long, so an unsigned hash above 2147483647 is taken too.
-                                pickup.modelHash = (int)long.Parse(PICKUPSNode.SelectSingleNode("MODEL").Attributes["HASH"].Value, CultureInfo.InvariantCulture);
+                                pickup.modelHash = (int)long.Parse(pickupNode.SelectSingleNode("MODEL").Attributes["HASH"].Value, CultureInfo.InvariantCulture);
 
                                 debugUINotify("Pickup OK");
 
@@ -333,31 +333,31 @@ namespace JavelinV
 
 
 
-                        if (TARGET_GROUPSNode.SelectSingleNode("ON_GROUP_START_MESSAGES") != null)
+                        if (targetGroupNode.SelectSingleNode("ON_GROUP_START_MESSAGES") != null)
                         {
-                            foreach (XmlNode ONSTARTMESSAGESNode in TARGET_GROUPSNode.SelectSingleNode("ON_GROUP_START_MESSAGES").ChildNodes)
+                            foreach (XmlNode startMessageNode in targetGroupNode.SelectSingleNode("ON_GROUP_START_MESSAGES").ChildNodes)
                             {
                                 // Each message child needs a DELAY attribute; text is trimmed of
                                 // surrounding whitespace.
-                                targetGroup.onGroupStartMessages.Add(new MissionMessage(ONSTARTMESSAGESNode.InnerText.Trim(), int.Parse(ONSTARTMESSAGESNode.Attributes["DELAY"].Value, CultureInfo.InvariantCulture)));
+                                targetGroup.onGroupStartMessages.Add(new MissionMessage(startMessageNode.InnerText.Trim(), int.Parse(startMessageNode.Attributes["DELAY"].Value, CultureInfo.InvariantCulture)));
                             }
 
                         }
                         debugUINotify("GroupStartMessages OK");
-                        if (TARGET_GROUPSNode.SelectSingleNode("ON_GROUP_KILLED_MESSAGES") != null)
+                        if (targetGroupNode.SelectSingleNode("ON_GROUP_KILLED_MESSAGES") != null)
                         {
-                            foreach (XmlNode ONGROUPKILLEDMESSAGESNode in TARGET_GROUPSNode.SelectSingleNode("ON_GROUP_KILLED_MESSAGES").ChildNodes)
+                            foreach (XmlNode killedMessageNode in targetGroupNode.SelectSingleNode("ON_GROUP_KILLED_MESSAGES").ChildNodes)
                             {
-                                targetGroup.onGroupKilledMessages.Add(new MissionMessage(ONGROUPKILLEDMESSAGESNode.InnerText.Trim(), int.Parse(ONGROUPKILLEDMESSAGESNode.Attributes["DELAY"].Value, CultureInfo.InvariantCulture)));
+                                targetGroup.onGroupKilledMessages.Add(new MissionMessage(killedMessageNode.InnerText.Trim(), int.Parse(killedMessageNode.Attributes["DELAY"].Value, CultureInfo.InvariantCulture)));
                             }
 
                         }
                         debugUINotify("GroupKilledMessages OK");
-                        if (TARGET_GROUPSNode.SelectSingleNode("ON_GROUP_FAILED_MESSAGES") != null)
+                        if (targetGroupNode.SelectSingleNode("ON_GROUP_FAILED_MESSAGES") != null)
                         {
-                            foreach (XmlNode ONGROUPFAILEDMESSAGESNode in TARGET_GROUPSNode.SelectSingleNode("ON_GROUP_FAILED_MESSAGES").ChildNodes)
+                            foreach (XmlNode failedMessageNode in targetGroupNode.SelectSingleNode("ON_GROUP_FAILED_MESSAGES").ChildNodes)
                             {
-                                targetGroup.onGroupFailedMessages.Add(new MissionMessage(ONGROUPFAILEDMESSAGESNode.InnerText.Trim(), int.Parse(ONGROUPFAILEDMESSAGESNode.Attributes["DELAY"].Value, CultureInfo.InvariantCulture)));
+                                targetGroup.onGroupFailedMessages.Add(new MissionMessage(failedMessageNode.InnerText.Trim(), int.Parse(failedMessageNode.Attributes["DELAY"].Value, CultureInfo.InvariantCulture)));
                             }
 
                         }
@@ -411,23 +411,23 @@ namespace JavelinV
         /// RUN_TO needs LOCATION with X, Y and Z; WAIT needs WAIT with DURATION; CHAT_TO and
         /// FIGHT_AGAINST need TASK_TARGET with ID.
         /// </summary>
-        private static TaskBlueprint createTaskFromXMLNode(XmlNode tasksNode)
+        private static TaskBlueprint createTaskFromXMLNode(XmlNode taskNode)
         {
-            TaskType type = (TaskType)Enum.Parse(typeof(TaskType), tasksNode.Attributes["TYPE"].Value, true);
+            TaskType type = (TaskType)Enum.Parse(typeof(TaskType), taskNode.Attributes["TYPE"].Value, true);
 
             switch (type)
             {
                 case TaskType.RUN_TO:
-                    XmlNode RUN_TOLocation = tasksNode.SelectSingleNode("LOCATION");
-                    return new TaskRunTo(new Vector3(float.Parse(RUN_TOLocation.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(RUN_TOLocation.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(RUN_TOLocation.Attributes["Z"].Value, CultureInfo.InvariantCulture)));
+                    XmlNode runToLocation = taskNode.SelectSingleNode("LOCATION");
+                    return new TaskRunTo(new Vector3(float.Parse(runToLocation.Attributes["X"].Value, CultureInfo.InvariantCulture), float.Parse(runToLocation.Attributes["Y"].Value, CultureInfo.InvariantCulture), float.Parse(runToLocation.Attributes["Z"].Value, CultureInfo.InvariantCulture)));
                 case TaskType.WAIT:
-                    return new TaskWait(int.Parse(tasksNode.SelectSingleNode("WAIT").Attributes["DURATION"].Value, CultureInfo.InvariantCulture));
+                    return new TaskWait(int.Parse(taskNode.SelectSingleNode("WAIT").Attributes["DURATION"].Value, CultureInfo.InvariantCulture));
                 case TaskType.JUMP:
                     return new TaskJump();
                 case TaskType.CHAT_TO:
-                    return new TaskChatTo(tasksNode.SelectSingleNode("TASK_TARGET").Attributes["ID"].Value);
+                    return new TaskChatTo(taskNode.SelectSingleNode("TASK_TARGET").Attributes["ID"].Value);
                 case TaskType.FIGHT_AGAINST:
-                    return new TaskFightAgainst(tasksNode.SelectSingleNode("TASK_TARGET").Attributes["ID"].Value);
+                    return new TaskFightAgainst(taskNode.SelectSingleNode("TASK_TARGET").Attributes["ID"].Value);
             }
             // GUARD and DEFENSIVE parse as valid types but have no case, so they return null.
             return null;
