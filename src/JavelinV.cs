@@ -715,7 +715,7 @@ namespace JavelinV
 					var value = Game.Player.Character.IsOnFoot && Game.Player.Character.Position.DistanceTo(_targets[i].ped.Position) < 15.0f;
 					if (value && Game.Player.Character.Weapons.Current.Hash != WeaponHash.Unarmed)
 					{
-						if (isNearby && Function.Call<bool>(Hash.HAS_ENTITY_CLEAR_LOS_TO_ENTITY_IN_FRONT, (InputArgument)_targets[i].ped, Game.Player.Character))
+						if (isNearby && Function.Call<bool>(Hash.HAS_ENTITY_CLEAR_LOS_TO_ENTITY_IN_FRONT, _targets[i].ped, Game.Player.Character))
 						{
 							if (((_targets[i].ped.CurrentBlip.Color == BlipColor.Yellow) | (_targets[i].ped.CurrentBlip.Color == (BlipColor)51) | (_targets[i].ped.RelationshipGroup == CLUELESS_TARGET_RELATIONSHIP_GROUP) | (_targets[i].ped.RelationshipGroup == AWARE_TARGET_RELATIONSHIP_GROUP)) && _targets[i].ped.Weapons.BestWeapon != null)
 							{
@@ -728,7 +728,7 @@ namespace JavelinV
 							}
 						}
 					}
-					if (isNearby && Function.Call<bool>(Hash.HAS_ENTITY_CLEAR_LOS_TO_ENTITY_IN_FRONT, (InputArgument)_targets[i].ped, Game.Player.Character))
+					if (isNearby && Function.Call<bool>(Hash.HAS_ENTITY_CLEAR_LOS_TO_ENTITY_IN_FRONT, _targets[i].ped, Game.Player.Character))
 					{
 						if (Game.Player.Character.Position.DistanceTo(_targets[i].ped.Position) < 15.00f)
 						{
@@ -743,7 +743,7 @@ namespace JavelinV
 							}
 						}
 					}
-					if (isNearby && Function.Call<bool>((Hash)0xF297383AA91DCA29, (InputArgument)_targets[i].ped, Game.Player.Character))
+					if (isNearby && Function.Call<bool>((Hash)0xF297383AA91DCA29, _targets[i].ped, Game.Player.Character))
 					{
 						if (Game.Player.Character.Position.DistanceTo(_targets[i].ped.Position) < 15.00f)
 						{

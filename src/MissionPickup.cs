@@ -52,7 +52,7 @@ namespace JavelinV
                 _pickup.CurrentBlip.ShowRoute = true;
             }
             // mark pickup as mission entity
-            Function.Call((Hash)0xAD738C3085FE7E11, _pickup); // SET_ENTITY_AS_MISSION_ENTITY
+            Function.Call(Hash.SET_ENTITY_AS_MISSION_ENTITY, _pickup);
 
         }
         public bool isRequired

@@ -169,8 +169,7 @@ namespace JavelinV
                 //START: BUILD THE TASK SEQUENCE
                 foreach (TaskBlueprint task in _blueprint.tasks)
                 {
-                    TaskType CurrentTask = task.type;
-                    switch (CurrentTask)
+                    switch (task.type)
                     {
 
                         case TaskType.RUN_TO:
