@@ -92,9 +92,9 @@ namespace JavelinV
 			// Each value below falls back to its default when the ini key is missing.
 			currentSettings = ScriptSettings.Load("scripts\\JavelinV\\JavelinV.ini");
 			DEBUG = currentSettings.GetValue("Options", "DEBUG", false);
-			munlocked = currentSettings.GetValue("Options", "unlockedmichael", false);
-			funlocked = currentSettings.GetValue("Options", "unlockedfranklin", false);
-			Tunlocked = currentSettings.GetValue("Options", "unlockedtrevor", false);
+			michaelUnlocked = currentSettings.GetValue("Options", "unlockedmichael", false);
+			franklinUnlocked = currentSettings.GetValue("Options", "unlockedfranklin", false);
+			trevorUnlocked = currentSettings.GetValue("Options", "unlockedtrevor", false);
 			// Cooldown in milliseconds of game time; the default is 120000, or two minutes.
 			cooldown = currentSettings.GetValue<int>("Options", "COOLDOWN", 120000);
 			XML_DEBUG = currentSettings.GetValue("Options", "XML_DEBUG", false);
@@ -513,12 +513,12 @@ namespace JavelinV
 		float range;
 		bool actionstarted = false;
 
-		bool munlocked;
-		bool munlocking = false;
-		bool funlocked;
-		bool funlocking = false;
-		bool Tunlocked;
-		bool Tunlocking = false;
+		bool michaelUnlocked;
+		bool michaelUnlocking = false;
+		bool franklinUnlocked;
+		bool franklinUnlocking = false;
+		bool trevorUnlocked;
+		bool trevorUnlocking = false;
 		bool unlockable = false;
 		bool uselessbool;
 
@@ -530,12 +530,12 @@ namespace JavelinV
 			// Unlocking takes two stages. Firing a minigun while a mission is active and within 5
 			// units of either point arms the unlock. It is granted later, once no mission is
 			// active and the player is more than 100 units from both points.
-			if (Game.Player.Character.Model == "Player_zero" & !munlocked & !munlocking & Game.MissionFlag & (Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) < 5 | Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) < 5) & Game.Player.Character.IsShooting & Game.Player.Character.Weapons.Current.Hash == GTA.Native.WeaponHash.Minigun)
+			if (Game.Player.Character.Model == "Player_zero" & !michaelUnlocked & !michaelUnlocking & Game.MissionFlag & (Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) < 5 | Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) < 5) & Game.Player.Character.IsShooting & Game.Player.Character.Weapons.Current.Hash == GTA.Native.WeaponHash.Minigun)
 			{
-				munlocking = true;
+				michaelUnlocking = true;
 			}
 
-			if (Game.Player.Character.Model == "Player_zero" & !munlocked & munlocking & !Game.MissionFlag & Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) > 100 & Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) > 100)
+			if (Game.Player.Character.Model == "Player_zero" & !michaelUnlocked & michaelUnlocking & !Game.MissionFlag & Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) > 100 & Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) > 100)
 			{
 				JavelinNotification.notifyPlayer("Unknown", "You seem like you can handle a gun, almost as if you did it a lot in a past life.");
 				// Blocks this script for 5 seconds between the two notifications.
@@ -544,40 +544,40 @@ namespace JavelinV
 				// Written to the ini so the unlock survives a restart; the constructor reads it
 				// back.
 				currentSettings.SetValue<bool>("Options", "unlockedmichael", true);
-				munlocked = true;
-				munlocking = false;
+				michaelUnlocked = true;
+				michaelUnlocking = false;
 				currentSettings.Save();
 			}
 
-			if (Game.Player.Character.Model == "Player_one" & !funlocked & !funlocking & Game.MissionFlag & (Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) < 5 | Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) < 5) & Game.Player.Character.IsShooting & Game.Player.Character.Weapons.Current.Hash == GTA.Native.WeaponHash.Minigun)
+			if (Game.Player.Character.Model == "Player_one" & !franklinUnlocked & !franklinUnlocking & Game.MissionFlag & (Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) < 5 | Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) < 5) & Game.Player.Character.IsShooting & Game.Player.Character.Weapons.Current.Hash == GTA.Native.WeaponHash.Minigun)
 			{
-				funlocking = true;
+				franklinUnlocking = true;
 			}
 
-			if (Game.Player.Character.Model == "Player_one" & !funlocked & funlocking & !Game.MissionFlag & Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) > 100 & Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) > 100)
+			if (Game.Player.Character.Model == "Player_one" & !franklinUnlocked & franklinUnlocking & !Game.MissionFlag & Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) > 100 & Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) > 100)
 			{
 				JavelinNotification.notifyPlayer("Unknown", "You're a good shot, for a gang banger, I wonder if you're fond of drive bys.");
 				Script.Wait(5000);
 				JavelinNotification.notifyPlayer("Opportunity", "I might have work for someone like you, if you are down for it that is, call this number.");
 				currentSettings.SetValue<bool>("Options", "unlockedfranklin", true);
-				funlocked = true;
-				funlocking = false;
+				franklinUnlocked = true;
+				franklinUnlocking = false;
 				currentSettings.Save();
 			}
 
-			if (Game.Player.Character.Model == "Player_two" & !Tunlocked & !Tunlocking & Game.MissionFlag & (Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) < 5 | Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) < 5) & Game.Player.Character.IsShooting & Game.Player.Character.Weapons.Current.Hash == GTA.Native.WeaponHash.Minigun)
+			if (Game.Player.Character.Model == "Player_two" & !trevorUnlocked & !trevorUnlocking & Game.MissionFlag & (Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) < 5 | Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) < 5) & Game.Player.Character.IsShooting & Game.Player.Character.Weapons.Current.Hash == GTA.Native.WeaponHash.Minigun)
 			{
-				Tunlocking = true;
+				trevorUnlocking = true;
 			}
 
-			if (Game.Player.Character.Model == "Player_two" & !Tunlocked & Tunlocking & !Game.MissionFlag & Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) > 100 & Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) > 100)
+			if (Game.Player.Character.Model == "Player_two" & !trevorUnlocked & trevorUnlocking & !Game.MissionFlag & Game.Player.Character.Position.DistanceTo(new Vector3(13.6702f, -1097.184f, 29.8347f)) > 100 & Game.Player.Character.Position.DistanceTo(new Vector3(821.9152f, -2163.593f, 29.6567f)) > 100)
 			{
 				JavelinNotification.notifyPlayer("Unknown", "You look like  you have just the right amount of crazy, enough to make money off it");
 				Script.Wait(5000);
 				JavelinNotification.notifyPlayer("Opportunity", "I might have an opportunity for you, if you are up for it, give me a call.");
 				currentSettings.SetValue<bool>("Options", "unlockedtrevor", true);
-				Tunlocked = true;
-				Tunlocking = false;
+				trevorUnlocked = true;
+				trevorUnlocking = false;
 				currentSettings.Save();
 			}
 
@@ -907,7 +907,7 @@ namespace JavelinV
 
 			// & binds tighter than |. Each story character needs its own unlock, while either
 			// freemode model is always allowed.
-			if (Game.Player.Character.Model == "Player_two" & Tunlocked | Game.Player.Character.Model == "Player_one" & funlocked | Game.Player.Character.Model == "Player_zero" & munlocked | Game.Player.Character.Model == "MP_M_Freemode_01" | Game.Player.Character.Model == "MP_F_Freemode_01")
+			if (Game.Player.Character.Model == "Player_two" & trevorUnlocked | Game.Player.Character.Model == "Player_one" & franklinUnlocked | Game.Player.Character.Model == "Player_zero" & michaelUnlocked | Game.Player.Character.Model == "MP_M_Freemode_01" | Game.Player.Character.Model == "MP_F_Freemode_01")
 			{
 				if (Game.IsLoading || Game.IsPaused || Game.IsScreenFadedOut || Game.IsScreenFadingIn || Game.IsScreenFadingOut || Game.MissionFlag || !Game.Player.IsPlaying || !Game.Player.CanStartMission)
 				{
@@ -1112,7 +1112,7 @@ namespace JavelinV
 		{
 
 			// Same gate as the key path. When the gate fails, the phone is left as it is.
-			if (Game.Player.Character.Model == "Player_two" & Tunlocked | Game.Player.Character.Model == "Player_one" & funlocked | Game.Player.Character.Model == "Player_zero" & munlocked | Game.Player.Character.Model == "MP_M_Freemode_01" | Game.Player.Character.Model == "MP_F_Freemode_01")
+			if (Game.Player.Character.Model == "Player_two" & trevorUnlocked | Game.Player.Character.Model == "Player_one" & franklinUnlocked | Game.Player.Character.Model == "Player_zero" & michaelUnlocked | Game.Player.Character.Model == "MP_M_Freemode_01" | Game.Player.Character.Model == "MP_F_Freemode_01")
 			{
 				if (Game.IsLoading || Game.IsPaused || Game.IsScreenFadedOut || Game.IsScreenFadingIn || Game.IsScreenFadingOut || Game.MissionFlag || !Game.Player.IsPlaying || !Game.Player.CanStartMission)
 				{
