@@ -712,8 +712,8 @@ namespace JavelinV
 						}
 					}
 
-					var value = Game.Player.Character.IsOnFoot && Game.Player.Character.Position.DistanceTo(_targets[i].ped.Position) < 15.0f;
-					if (value && Game.Player.Character.Weapons.Current.Hash != WeaponHash.Unarmed)
+					var isPlayerOnFootNearby = Game.Player.Character.IsOnFoot && Game.Player.Character.Position.DistanceTo(_targets[i].ped.Position) < 15.0f;
+					if (isPlayerOnFootNearby && Game.Player.Character.Weapons.Current.Hash != WeaponHash.Unarmed)
 					{
 						if (isNearby && Function.Call<bool>(Hash.HAS_ENTITY_CLEAR_LOS_TO_ENTITY_IN_FRONT, _targets[i].ped, Game.Player.Character))
 						{
@@ -955,16 +955,15 @@ namespace JavelinV
 							}
 
 							var mission = missionsForCurrentCharacter[index];
-							// The name is inverted: true means the mission is rejected, either
-							// because a location is too close or because it is farther than range.
-							bool isNearLocation = false;
+							// Set when a location is too close or farther than range.
+							bool isLocationRejected = false;
 							if (mission.targetGroups[0].targets.Count > 0)
 							{
 								foreach (var targetLocation in mission.targetGroups[0].targets[0].locations)
 								{
 									if (Game.Player.Character.IsInRangeOf(targetLocation.location, 100f))
 									{
-										isNearLocation = true;
+										isLocationRejected = true;
 									}
 								}
 							}
@@ -974,7 +973,7 @@ namespace JavelinV
 								{
 									if (Game.Player.Character.IsInRangeOf(vehicleLocation.location, 100f))
 									{
-										isNearLocation = true;
+										isLocationRejected = true;
 									}
 								}
 							}
@@ -984,7 +983,7 @@ namespace JavelinV
 								{
 									if (!Game.Player.Character.IsInRangeOf(targetLocation.location, range))
 									{
-										isNearLocation = true;
+										isLocationRejected = true;
 									}
 								}
 							}
@@ -994,12 +993,12 @@ namespace JavelinV
 								{
 									if (!Game.Player.Character.IsInRangeOf(vehicleLocation.location, range))
 									{
-										isNearLocation = true;
+										isLocationRejected = true;
 									}
 								}
 							}
 
-							if (!isNearLocation)
+							if (!isLocationRejected)
 							{
 								break;
 							}
@@ -1158,14 +1157,14 @@ namespace JavelinV
 						}
 
 						var mission = missionsForCurrentCharacter[index];
-						bool isNearLocation = false;
+						bool isLocationRejected = false;
 						if (mission.targetGroups[0].targets.Count > 0)
 						{
 							foreach (var targetLocation in mission.targetGroups[0].targets[0].locations)
 							{
 								if (Game.Player.Character.IsInRangeOf(targetLocation.location, 200f))
 								{
-									isNearLocation = true;
+									isLocationRejected = true;
 								}
 							}
 						}
@@ -1175,7 +1174,7 @@ namespace JavelinV
 							{
 								if (Game.Player.Character.IsInRangeOf(vehicleLocation.location, 200f))
 								{
-									isNearLocation = true;
+									isLocationRejected = true;
 								}
 							}
 						}
@@ -1185,7 +1184,7 @@ namespace JavelinV
 							{
 								if (!Game.Player.Character.IsInRangeOf(targetLocation.location, range))
 								{
-									isNearLocation = true;
+									isLocationRejected = true;
 								}
 							}
 						}
@@ -1195,12 +1194,12 @@ namespace JavelinV
 							{
 								if (!Game.Player.Character.IsInRangeOf(vehicleLocation.location, range))
 								{
-									isNearLocation = true;
+									isLocationRejected = true;
 								}
 							}
 						}
 
-						if (!isNearLocation)
+						if (!isLocationRejected)
 						{
 
 							break;

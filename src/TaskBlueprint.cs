@@ -6,9 +6,9 @@ namespace JavelinV
     abstract class TaskBlueprint
     {
         protected TaskType _type;
-        public TaskBlueprint(TaskType __type)
+        public TaskBlueprint(TaskType type)
         {
-            _type = __type;
+            _type = type;
         }
 
         public TaskType type
