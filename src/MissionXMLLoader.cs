@@ -266,8 +266,8 @@ namespace JavelinV
                             {
                                 debugUINotify("LoadVehicle");
                                 MissionVehicleBlueprint vehicle = new MissionVehicleBlueprint();
-                                // Vehicle ID is required, presumably matched by CRUISE_VEHICLE_ID
-                                // on targets, but no link is checked here.
+                                // Vehicle ID is required; targets name it in CRUISE_VEHICLE_ID,
+                                // but no link is checked here.
                                 vehicle.id = vehicleNode.Attributes["ID"].Value;
                                 if (vehicleNode.Attributes["REQUIRED"] != null)
                                 {
